@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Monocle;
-using MonoMod.ModInterop;
 
 namespace Celeste.Mod.TheEnigma;
 

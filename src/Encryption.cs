@@ -14,7 +14,7 @@ namespace Celeste.Mod.TheEnigma;
 /// Every decrypt call sets Key on the one shared AES instance before using it, and always passes
 /// the fixed IV.
 /// </summary>
-public static class Encryption {
+public static partial class Encryption {
 	public static readonly string[] LineEndings = { "\r\n", "\n" };
     public static readonly List<DynamicMethod> Methods = new();
 

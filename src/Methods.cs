@@ -1,4 +1,3 @@
-using MonoMod.Utils;
 using Monocle;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

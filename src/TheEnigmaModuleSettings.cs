@@ -1,7 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using Monocle;
-using Celeste.Mod.UI;
-using MonoMod.ModInterop;
 
 namespace Celeste.Mod.TheEnigma;
 

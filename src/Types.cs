@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
-using Celeste.Mod.Helpers;
 using Monocle;
 
 namespace Celeste.Mod.TheEnigma;

@@ -1,5 +1,0 @@
-namespace Celeste.Mod.TheEnigma;
-
-public class TheEnigmaModuleSession : EverestModuleSession
-{
-}
