@@ -32,7 +32,7 @@ public static class IL {
                 string[] method = parts[next].Split("::");
                 // The method is found by name alone across all binding flags, so an overloaded
                 // name throws AmbiguousMatchException.
-                il.EmitCall(opCode, Type.GetType(method[0])!.GetMethod(method[1], FlagAny)!, Array.Empty<Type>());
+                il.EmitCall(opCode, Type.GetType(method[0])!.GetMethod(method[1], FlagAny)!, null);
                 return;
             }
             case "ldstr": {
