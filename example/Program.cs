@@ -25,7 +25,7 @@ catch (Exception e)
     Console.WriteLine($"Initialize failed: {e.GetType().Name}: {e.Message}");
 }
 
-Level prologue = LoadLevel(0, "normetra/theenigma/prologue", "a-02");
+Level prologue = LoadLevel(0, "a-02", "normetra/theenigma/prologue");
 Player player = prologue.Tracker.GetEntity<Player>();
 player.Position = new Vector2(160, 120);
 Vector2[] cycle = { -Vector2.UnitY, new(-1, 1), new(1, -1), -Vector2.UnitX };
@@ -43,7 +43,7 @@ prologue.Add(spinner);
 spinner.OnPlayer(player);
 Console.WriteLine($"crystal spinner touched: \"{LastText(prologue)}\"");
 
-Level chapter7 = LoadLevel(7, "", "a-00");
+Level chapter7 = LoadLevel(7, "a-00");
 var ending = new CS07_Ending();
 chapter7.Add(ending);
 ending.OnBegin(chapter7);
@@ -70,13 +70,13 @@ while (spans.Count == 0 || spans[^1].On || spans[^1].Seconds < 5f)
 }
 Console.WriteLine("Theo's phone, one pass: " + string.Join(", ", spans.Select(s => $"{(s.On ? "on" : "off")} {s.Seconds:0.0} s")));
 
-Level area10 = LoadLevel(10, "", "e-01");
+Level area10 = LoadLevel(10, "e-01");
 Player runner = area10.Tracker.GetEntity<Player>();
 runner.Speed.X = 90f;
 runner.Update();
 Console.WriteLine($"area 10, room e-01, an ordinary state: {(area10.Entities.OfType<MiniTextbox>().Any() ? "text shows" : "no text")}");
 
-Level area6 = LoadLevel(6, "", "04c");
+Level area6 = LoadLevel(6, "04c");
 Console.WriteLine($"area 6, room 04c: lighting alpha {area6.Lighting.Alpha}, session DarkRoomAlpha {area6.Session.DarkRoomAlpha}");
 
 module.Unload();
@@ -84,7 +84,7 @@ int before = chapter7.Entities.OfType<MiniTextbox>().Count();
 ending.OnBegin(chapter7);
 Console.WriteLine($"Unload: chapter-7 ending begins, {chapter7.Entities.OfType<MiniTextbox>().Count() - before} text shown");
 
-static Level LoadLevel(int areaId, string sid, string room)
+static Level LoadLevel(int areaId, string room, string sid = "")
 {
     var level = new Level();
     level.Session.Area = new AreaKey { ID = areaId, SID = sid };
