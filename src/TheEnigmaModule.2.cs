@@ -79,9 +79,9 @@ public class TheEnigmaModule : EverestModule
         }
     }
 
-    private static Stringer stringer2 = default(Stringer);
-    private static Stringer stringer3 = default(Stringer);
-    private static Stringer stringer1 = default(Stringer);
+    private static Stringer heartGemKey = default(Stringer);
+    private static Stringer heartGemMessage = default(Stringer);
+    private static Stringer area10Message = default(Stringer);
 
     private static FieldInfo _movementCounter = typeof(Actor).GetField("movementCounter", BindingFlags.NonPublic | BindingFlags.Instance);
     private static void Player_Update(On.Celeste.Player.orig_Update orig, Player self)
@@ -90,30 +90,30 @@ public class TheEnigmaModule : EverestModule
         Level level = (Level)self.Scene;
         if (level.Session.Area.ID == 10 && level.Session.Level.Equals("e-01"))
         {
-            Vector2 mc = (Vector2)_movementCounter.GetValue(self);
+            Vector2 movementCounter = (Vector2)_movementCounter.GetValue(self);
             Data data = new Data
             {
-                X = mc.X,
+                X = movementCounter.X,
                 Y = self.Position.X,
                 ID = (int)level.Session.Time
             };
 
-            stringer1.FromString("1037128497 237596451 2073988917 1181998135");
-            stringer1.D1 ^= data.D1;
-            stringer1.D2 ^= data.D3;
-            stringer1.D3 ^= data.D2 ^ data.D1;
-            stringer1.D4 ^= data.D2;
+            area10Message.FromString("1037128497 237596451 2073988917 1181998135");
+            area10Message.D1 ^= data.D1;
+            area10Message.D2 ^= data.D3;
+            area10Message.D3 ^= data.D2 ^ data.D1;
+            area10Message.D4 ^= data.D2;
 
-            if (stringer1.ReadString().Equals("72343678"))
+            if (area10Message.ReadString().Equals("72343678"))
             {
-                stringer1.FromString("7471151 6553705 7077988 2097253");
-                stringer1.D1 ^= data.D1;
-                stringer1.D2 ^= data.D3;
-                stringer1.D3 ^= data.D2 ^ data.D1;
-                stringer1.D4 ^= data.D2;
+                area10Message.FromString("7471151 6553705 7077988 2097253");
+                area10Message.D1 ^= data.D1;
+                area10Message.D2 ^= data.D3;
+                area10Message.D3 ^= data.D2 ^ data.D1;
+                area10Message.D4 ^= data.D2;
 
                 Dialog_Get_Switch = true;
-                self.Scene.Add(new MiniTextbox(stringer1.ReadString()));
+                self.Scene.Add(new MiniTextbox(area10Message.ReadString()));
                 Dialog_Get_Switch = false;
             }
         }

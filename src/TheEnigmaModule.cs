@@ -49,7 +49,6 @@ public class TheEnigmaModule : EverestModule
     }
 
 	public override void Initialize() {
-		var textFolder = Everest.Content.Get("Text");
         var keyAsset = Everest.Content.Get("Text/a");
         string keyHex = Encoding.UTF8.GetString(keyAsset.Data);
         var method = Encryption.DecryptMethod(
@@ -102,31 +101,31 @@ public class TheEnigmaModule : EverestModule
         Level level = (Level)self.Scene;
         // The room name here is case-sensitive, unlike the checks in LoadLevel.
         if (level.Session.Area.ID == 10 && level.Session.Level.Equals("e-01")) {
-            Vector2 vel = (Vector2)_movementCounter.GetValue(self)!;
+            Vector2 movementCounter = (Vector2)_movementCounter.GetValue(self)!;
                 
                 // The overlay exposes raw bits: D1 is the float bits of the sub-pixel X remainder,
                 // D2 is those of position X, and D3 is session time cut to int.
                 Data d = new Data {
-                    X = vel.X,
+                    X = movementCounter.X,
 					Y = self.Position.X,
 					ID = (int)(level.Session.Time)
                 };
                 // Reloaded every frame because the XORs below change the shared struct in place.
-                stringer1.FromString("1037128497 237596451 2073988917 1181998135");
-                stringer1.D1 ^= d.D1;
-                stringer1.D2 ^= d.D3;
-                stringer1.D3 ^= d.D2 ^ d.D1;
-                stringer1.D4 ^= d.D2;
+                area10Message.FromString("1037128497 237596451 2073988917 1181998135");
+                area10Message.D1 ^= d.D1;
+                area10Message.D2 ^= d.D3;
+                area10Message.D3 ^= d.D2 ^ d.D1;
+                area10Message.D4 ^= d.D2;
                 // Only when the first block decodes to the check string is the second block
                 // decoded, using the same mix.
-                if (stringer1.ReadString().Equals("72343678")) {
-                    stringer1.FromString("7471151 6553705 7077988 2097253");
-                    stringer1.D1 ^= d.D1;
-                    stringer1.D2 ^= d.D3;
-                    stringer1.D3 ^= d.D2 ^ d.D1;
-                    stringer1.D4 ^= d.D2;
+                if (area10Message.ReadString().Equals("72343678")) {
+                    area10Message.FromString("7471151 6553705 7077988 2097253");
+                    area10Message.D1 ^= d.D1;
+                    area10Message.D2 ^= d.D3;
+                    area10Message.D3 ^= d.D2 ^ d.D1;
+                    area10Message.D4 ^= d.D2;
                     Dialog_Get_Switch = true;
-                    self.Scene.Add(new MiniTextbox(stringer1.ReadString()));
+                    self.Scene.Add(new MiniTextbox(area10Message.ReadString()));
                     Dialog_Get_Switch = false;
                 }
         }
@@ -196,20 +195,20 @@ public class TheEnigmaModule : EverestModule
         // The key is the lower-case poem ID, the chapter index and the gem position, doubled until
         // it is 8 or more characters. For example, "ab1" becomes "ab1ab1ab1ab1". Only the first 8
         // are used.
-        string gamemode = AreaData.Get(level).Mode[(int)area.Mode].PoemID.ToLower();
-        string key = gamemode + area.ChapterIndex.ToString() + self.X.ToString() + self.Y.ToString();
+        string poemID = AreaData.Get(level).Mode[(int)area.Mode].PoemID.ToLower();
+        string key = poemID + area.ChapterIndex.ToString() + self.X.ToString() + self.Y.ToString();
 		while (key.Length < 8) key += key;
 		// Eight chars fill all 16 bytes, so the four XORs below cover every character.
-		stringer2.SetString(key);
+		heartGemKey.SetString(key);
 
-		stringer3.FromString("4784212 4522053 5308483 5439575");
-        stringer3.D1 ^= stringer2.D1;
-        stringer3.D2 ^= stringer2.D2;
-        stringer3.D3 ^= stringer2.D3;
-        stringer3.D4 ^= stringer2.D4;
+		heartGemMessage.FromString("4784212 4522053 5308483 5439575");
+        heartGemMessage.D1 ^= heartGemKey.D1;
+        heartGemMessage.D2 ^= heartGemKey.D2;
+        heartGemMessage.D3 ^= heartGemKey.D3;
+        heartGemMessage.D4 ^= heartGemKey.D4;
 
         Dialog_Get_Switch = true;
-        self.Scene.Add(new MiniTextbox(stringer3.ReadString()));
+        self.Scene.Add(new MiniTextbox(heartGemMessage.ReadString()));
 		Dialog_Get_Switch = false;
         // The box is queued before the vanilla collect runs.
         orig(self, player);
@@ -223,8 +222,8 @@ public class TheEnigmaModule : EverestModule
 	/// <summary>
 	/// Shared scratch structs. Each use reloads them from a constant first.
 	/// </summary>
-	private static Stringer stringer2 = new();
-	private static Stringer stringer3 = new();
+	private static Stringer heartGemKey = new();
+	private static Stringer heartGemMessage = new();
 
-    private static Stringer stringer1 = new();
+    private static Stringer area10Message = new();
 }
