@@ -71,7 +71,7 @@ public class TheEnigmaModule : EverestModule
 
         if (self.Session.Area.SID.ToLower().Equals("normetra/theenigma/prologue") && self.Session.Level.ToLower().Equals("a-02"))
         {
-            self.Add(new TheCodeOfSomethingLol());
+            self.Add(new DashCode());
         }
         if (self.Session.Area.ID == 6 && self.Session.Level.ToLower().Equals("04c"))
         {
@@ -127,18 +127,18 @@ public class TheEnigmaModule : EverestModule
         self.Add(new Coroutine(TheoPhone_Routine(self), true));
     }
 
-    private struct e
+    private struct PhoneLight
     {
         public VertexLight light;
     }
-    private static void i(ref e a) { a.light.Visible = !a.light.Visible; }
-    private static void j(ref e a) { a.light.Visible = true; }
-    private static void k(ref e a) { a.light.Visible = false; }
+    private static void Toggle(ref PhoneLight a) { a.light.Visible = !a.light.Visible; }
+    private static void On(ref PhoneLight a) { a.light.Visible = true; }
+    private static void Off(ref PhoneLight a) { a.light.Visible = false; }
 
     private static IEnumerator TheoPhone_Routine(TheoPhone self)
     {
-        e stuff = new e();
-        stuff.light = (VertexLight)_light.GetValue(self);
+        PhoneLight phoneLight = new PhoneLight();
+        phoneLight.light = (VertexLight)_light.GetValue(self);
         string morse = "-.- . . -. ... . -. ... .";
         while (true)
         {
@@ -147,14 +147,14 @@ public class TheEnigmaModule : EverestModule
                 switch (c)
                 {
                     case '.':
-                        j(ref stuff);
+                        On(ref phoneLight);
                         yield return 0.3f;
-                        k(ref stuff);
+                        Off(ref phoneLight);
                         break;
                     case '-':
-                        j(ref stuff);
+                        On(ref phoneLight);
                         yield return 0.9f;
-                        k(ref stuff);
+                        Off(ref phoneLight);
                         break;
                     case ' ':
                         yield return 0.9f;
