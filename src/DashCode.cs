@@ -78,14 +78,14 @@ public class DashCode : Entity
 		if (count == 84)
 		{
 			Level level = (Level)Scene;
-			Player entity = level.Tracker.GetEntity<Player>();
-			level.Add(new HeartGem(entity.Position - Vector2.UnitY * 48f));
+			Player player = level.Tracker.GetEntity<Player>();
+			level.Add(new HeartGem(player.Position - Vector2.UnitY * 48f));
 		}
 	}
 
 	private int count = 0;
 
-	private DashCode.SequenceDash next = DashCode.SequenceDash.Up;
+	private SequenceDash next = SequenceDash.Up;
 
 	private enum SequenceDash
 	{

@@ -28,7 +28,7 @@ public static class IL {
                     offset = 1;
                     
                 } 
-                int next = ReadType(parts, offset, out Type t0);
+                int next = ReadType(parts, offset, out _);
                 string[] method = parts[next].Split("::");
                 // The method is found by name alone across all binding flags, so an overloaded
                 // name throws AmbiguousMatchException.
@@ -53,7 +53,7 @@ public static class IL {
             }
             case "ldfld":
             case "ldflda": {
-                int next = ReadType(parts, 1, out Type t0);
+                int next = ReadType(parts, 1, out _);
                 string[] field = parts[next].Split("::");
                 il.Emit(opCode, Type.GetType(field[0])!.GetField(field[1], FlagAny)!);
                 return;
