@@ -75,27 +75,27 @@ public static partial class Encryption {
 		return null;
 	}
 
-	public static string DecryptText(byte[] ciphertext, float a, float b, int c) {
+	public static string DecryptText(byte[] ciphertext, float x, float y, int areaID) {
 		try {
-			// The key packs a, b and c in machine byte order, then the XOR of their bit patterns.
-			// For example, a = 1f, b = 0, c = 0 gives 0x3F800000 as the last word.
+			// The key packs x, y and areaID in machine byte order, then the XOR of their bit patterns.
+			// For example, x = 1f, y = 0, areaID = 0 gives 0x3F800000 as the last word.
 			byte[] key = new byte[16];
-			BitConverter.GetBytes(a).CopyTo(key, 0);
-			BitConverter.GetBytes(b).CopyTo(key, 4);
-			BitConverter.GetBytes(c).CopyTo(key, 8);
-			BitConverter.GetBytes(BitConverter.SingleToInt32Bits(a) ^ BitConverter.SingleToInt32Bits(b) ^ c).CopyTo(key, 12);
+			BitConverter.GetBytes(x).CopyTo(key, 0);
+			BitConverter.GetBytes(y).CopyTo(key, 4);
+			BitConverter.GetBytes(areaID).CopyTo(key, 8);
+			BitConverter.GetBytes(BitConverter.SingleToInt32Bits(x) ^ BitConverter.SingleToInt32Bits(y) ^ areaID).CopyTo(key, 12);
 			AES.Key = key;
 			return Encoding.UTF8.GetString(AES.DecryptCbc(ciphertext, IV, PaddingMode.PKCS7));
 		} catch {
-            // Failure still returns a string. Its length, 10 to 19 bytes, comes from a, b and c.
+            // Failure still returns a string. Its length, 10 to 19 bytes, comes from x, y and areaID.
             // Its bytes come from the shared Random.
-            Random rnd = new Random(BitConverter.SingleToInt32Bits(a + b) ^ BitConverter.SingleToInt32Bits(a * b) ^ c);
-			byte[] b2 = new byte[rnd.Next(10,20)];
-            Random.NextBytes(b2);
-			return Encoding.UTF8.GetString(b2);
+            Random rnd = new Random(BitConverter.SingleToInt32Bits(x + y) ^ BitConverter.SingleToInt32Bits(x * y) ^ areaID);
+			byte[] bytes = new byte[rnd.Next(10,20)];
+            Random.NextBytes(bytes);
+			return Encoding.UTF8.GetString(bytes);
         }
 	}
-	public static string DecryptText(string ciphertext, float a, float b, int c) => DecryptText(ciphertext.ToBytes(), a, b, c);
+	public static string DecryptText(string ciphertext, float x, float y, int areaID) => DecryptText(ciphertext.ToBytes(), x, y, areaID);
 	// NOTE: No way this is how I'm supposed to do this.
 	public static byte[] ToBytes(this string hex)
     {
